@@ -1,0 +1,55 @@
+using System.IO;
+using System.Net;
+using System.Text;
+using System;
+
+namespace DSRAdapterDataConduITIntegrator.DSRTranslator
+{
+   public static class WebRequestHelper
+    {
+        /// <summary>
+        /// Returns the response body only for HTTP 200. Other success codes return null, with
+        /// statusCode still set. Failures, including error statuses that GetResponse raises as
+        /// WebException, are thrown to the caller.
+        /// </summary>
+        public static string PostXMLData(string destinationUrl, string requestXml,string action, out HttpStatusCode statusCode)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(destinationUrl);
+                // The 30000 ms limit applies to both GetRequestStream and GetResponse.
+                request.Timeout = 30000; //30 seconds
+                request.Headers.Add("Action", action);
+                byte[] bytes = Encoding.UTF8.GetBytes(requestXml);
+                
+                request.ContentType = "text/xml; encoding='utf-8'";
+                // ContentLength must be the UTF-8 byte count, not the string length, or non-ASCII
+                // names would cut the body short.
+                request.ContentLength = bytes.Length;
+                request.Method = "POST";
+                Stream requestStream = request.GetRequestStream();
+                requestStream.Write(bytes, 0, bytes.Length);
+                requestStream.Close();
+
+                //returns the XML response from the service as string
+                HttpWebResponse myHttpWebResponse = (HttpWebResponse)request.GetResponse();
+                statusCode = myHttpWebResponse.StatusCode;
+                if (myHttpWebResponse.StatusCode == HttpStatusCode.OK)
+                {
+                    Stream responseStream = myHttpWebResponse.GetResponseStream();
+                    StreamReader myStreamReader = new StreamReader(responseStream);
+                    string returnString = myStreamReader.ReadToEnd();
+                    return returnString;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+    }
+}

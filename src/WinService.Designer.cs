@@ -1,0 +1,22 @@
+namespace DSRAdapterDataConduITIntegrator
+{
+    partial class WinService
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+            this.ServiceName = "DSR Adapter- DataConduIT Integrator";
+        }
+    }
+}
