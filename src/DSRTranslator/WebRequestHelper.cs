@@ -32,18 +32,22 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
                 requestStream.Close();
 
                 //returns the XML response from the service as string
-                HttpWebResponse myHttpWebResponse = (HttpWebResponse)request.GetResponse();
-                statusCode = myHttpWebResponse.StatusCode;
-                if (myHttpWebResponse.StatusCode == HttpStatusCode.OK)
+                // The response is disposed so that its connection goes back to the pool; an open
+                // response holds one of the two connections allowed per host.
+                using (HttpWebResponse myHttpWebResponse = (HttpWebResponse)request.GetResponse())
                 {
-                    Stream responseStream = myHttpWebResponse.GetResponseStream();
-                    StreamReader myStreamReader = new StreamReader(responseStream);
-                    string returnString = myStreamReader.ReadToEnd();
-                    return returnString;
-                }
-                else
-                {
-                    return null;
+                    statusCode = myHttpWebResponse.StatusCode;
+                    if (myHttpWebResponse.StatusCode == HttpStatusCode.OK)
+                    {
+                        Stream responseStream = myHttpWebResponse.GetResponseStream();
+                        StreamReader myStreamReader = new StreamReader(responseStream);
+                        string returnString = myStreamReader.ReadToEnd();
+                        return returnString;
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
             }
             catch (Exception ex)

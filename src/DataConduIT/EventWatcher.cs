@@ -17,29 +17,38 @@ namespace DSRAdapterDataConduITIntegrator.DataConduIT
         private static ManagementEventWatcher BadgeWatcher { get; set; }
 
         /// <summary>
+        /// Connects to root\OnGuard on the host of the RemoteSystemInfo section
+        /// </summary>
+        public static ManagementScope ConnectScope()
+        {
+            // If the RemoteSystemInfo section is missing, the cast yields null and the exception
+            // goes to the caller: StartWatchers logs it, and no watcher runs.
+            RemoteSystemInfoConfigSection section = (RemoteSystemInfoConfigSection)ConfigurationManager.GetSection("RemoteSystemInfo");
+            ConnectionOptions options = new ConnectionOptions();
+            // Credentials are set only for remote hosts, because WMI rejects explicit
+            // credentials on a local connection.
+            if (!section.IsRunningOnLocalhost)
+            {
+                options.Username = section.UserName;
+                options.Password = section.Password;
+            }
+            options.Impersonation = ImpersonationLevel.Impersonate;
+            options.EnablePrivileges = true;
+            // A DataConduITSystemIP of HOST gives the path \\HOST\root\OnGuard.
+            string mgmtStr = @"\\" + section.DataConduITSystemIP + @"\root\OnGuard";
+            ManagementScope mgmtScope = new ManagementScope(mgmtStr, options);
+            mgmtScope.Connect();
+            return mgmtScope;
+        }
+
+        /// <summary>
         /// Starts watchers for configured events
         /// </summary>
         public static void StartWatchers()
         {
             try
             {
-                // If the RemoteSystemInfo section is missing, the cast yields null, the exception
-                // is logged below, and no watcher runs.
-                RemoteSystemInfoConfigSection section = (RemoteSystemInfoConfigSection)ConfigurationManager.GetSection("RemoteSystemInfo");
-                ConnectionOptions options = new ConnectionOptions();
-                // Credentials are set only for remote hosts, because WMI rejects explicit
-                // credentials on a local connection.
-                if (!section.IsRunningOnLocalhost)
-                {
-                    options.Username = section.UserName;
-                    options.Password = section.Password;
-                }
-                options.Impersonation = ImpersonationLevel.Impersonate;
-                options.EnablePrivileges = true;
-                // A DataConduITSystemIP of HOST gives the path \\HOST\root\OnGuard.
-                string mgmtStr = @"\\" + section.DataConduITSystemIP + @"\root\OnGuard";
-                ManagementScope mgmtScope = new ManagementScope(mgmtStr, options);
-                mgmtScope.Connect();
+                ManagementScope mgmtScope = ConnectScope();
 
                 CardHolderWatcher = new ManagementEventWatcher(mgmtScope, new EventQuery(ListenerQueries.Lnl_Cardholder));
                 // Each watcher gets its own EventHandler instance. EventArrived is raised on a

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Management;
+using DSRAdapterDataConduITIntegrator.DataConduIT;
 using DSRAdapterDataConduITIntegrator.DataContracts;
+using DSRAdapterDataConduITIntegrator.DSRTranslator;
 using System.ServiceModel;
 
 namespace DSRAdapterDataConduITIntegrator.DataServices
@@ -20,11 +23,18 @@ namespace DSRAdapterDataConduITIntegrator.DataServices
     public class DSRDataProviderService : IDSRDataProviderService
     {
         /// <summary>
-        /// Always returns an empty list.
+        /// Returns one BadgeType for each Lnl_BadgeType instance on the host. A host that cannot
+        /// be reached throws, and the caller gets a fault.
         /// </summary>
         public List<BadgeType> GetAllBadgeTypes()
         {
-            return new List<BadgeType>();
+            List<BadgeType> badgeTypes = new List<BadgeType>();
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(EventWatcher.ConnectScope(), new ObjectQuery("select * from Lnl_BadgeType"));
+            foreach (ManagementBaseObject instance in searcher.Get())
+            {
+                badgeTypes.AddRange(DSRAdapterTranslator.TranslateToBadgeType(instance));
+            }
+            return badgeTypes;
         }
     }
 }
