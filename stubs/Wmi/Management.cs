@@ -10,7 +10,7 @@ using WmiStandIn;
 
 namespace System.Management
 {
-    public enum ImpersonationLevel { Default, Anonymous, Identify, Impersonate, Delegate }
+    public enum ImpersonationLevel { Default, Impersonate }
 
     public class ConnectionOptions
     {
