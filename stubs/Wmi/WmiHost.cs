@@ -97,11 +97,12 @@ namespace WmiStandIn
             {
                 return unknown != null ? "Unknown property " + unknown + " of " + className : key + " is required";
             }
+            string verb = parts[0].ToLowerInvariant();
             lock (sync)
             {
                 ManagementBaseObject instance = instances.FirstOrDefault(i => i.ClassPath.ClassName == className && (string)i[key] == values[key]);
                 string eventClass;
-                switch (parts[0].ToLowerInvariant())
+                switch (verb)
                 {
                     case "create":
                         if (instance != null)
@@ -126,11 +127,11 @@ namespace WmiStandIn
                         {
                             instance.Properties[value.Key].Value = value.Value;
                         }
-                        if (parts[0].ToLowerInvariant() == "delete")
+                        if (verb == "delete")
                         {
                             instances.Remove(instance);
                         }
-                        eventClass = parts[0].ToLowerInvariant() == "delete" ? "__InstanceDeletionEvent" : "__InstanceModificationEvent";
+                        eventClass = verb == "delete" ? "__InstanceDeletionEvent" : "__InstanceModificationEvent";
                         break;
                     default:
                         return "Usage: create|modify|delete <class> NAME=value ...";
