@@ -32,17 +32,19 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
                 requestStream.Close();
 
                 //returns the XML response from the service as string
-                // The response is disposed so that its connection goes back to the pool; an open
-                // response holds one of the two connections allowed per host.
+                // The response and its reader are disposed so that the connection goes back to the
+                // pool; an open response holds one of the two connections allowed per host.
                 using (HttpWebResponse myHttpWebResponse = (HttpWebResponse)request.GetResponse())
                 {
                     statusCode = myHttpWebResponse.StatusCode;
                     if (myHttpWebResponse.StatusCode == HttpStatusCode.OK)
                     {
                         Stream responseStream = myHttpWebResponse.GetResponseStream();
-                        StreamReader myStreamReader = new StreamReader(responseStream);
-                        string returnString = myStreamReader.ReadToEnd();
-                        return returnString;
+                        using (StreamReader myStreamReader = new StreamReader(responseStream))
+                        {
+                            string returnString = myStreamReader.ReadToEnd();
+                            return returnString;
+                        }
                     }
                     else
                     {
