@@ -91,19 +91,16 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
             BadgeType badgeType = new BadgeType();
             try
             {
-
                 // The result always holds exactly one element, unless an exception is thrown.
-                badgeType= new BadgeType();
-                    // These property names are mixed case, unlike the uppercase names above. Null
-                    // values become 0 or false, so the nullable fields are never null here.
-                    badgeType.BadgeTypeClass = Convert.ToInt32(baseObject["BadgeTypeClass"]);
-                    badgeType.DefaultAccessGroup = Convert.ToInt32(baseObject["DefaultAccessGroup"]);
-                    badgeType.ID = Convert.ToInt64(baseObject["ID"]);
-                    badgeType.IsDisposable = Convert.ToBoolean(baseObject["IsDisposable"]);
-                    badgeType.Name = Convert.ToString(baseObject["Name"]);
-                    badgeType.SegmentID = Convert.ToInt64(baseObject["SegmentID"]);    
-                    badgeTypes.Add(badgeType);
-               
+                // These property names are mixed case, unlike the uppercase names above. Null
+                // values become 0 or false, so the nullable fields are never null here.
+                badgeType.BadgeTypeClass = Convert.ToInt32(baseObject["BadgeTypeClass"]);
+                badgeType.DefaultAccessGroup = Convert.ToInt32(baseObject["DefaultAccessGroup"]);
+                badgeType.ID = Convert.ToInt64(baseObject["ID"]);
+                badgeType.IsDisposable = Convert.ToBoolean(baseObject["IsDisposable"]);
+                badgeType.Name = Convert.ToString(baseObject["Name"]);
+                badgeType.SegmentID = Convert.ToInt64(baseObject["SegmentID"]);
+                badgeTypes.Add(badgeType);
             }
             catch (Exception ex)
             {
