@@ -42,8 +42,7 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
                         Stream responseStream = myHttpWebResponse.GetResponseStream();
                         using (StreamReader myStreamReader = new StreamReader(responseStream))
                         {
-                            string returnString = myStreamReader.ReadToEnd();
-                            return returnString;
+                            return myStreamReader.ReadToEnd();
                         }
                     }
                     else

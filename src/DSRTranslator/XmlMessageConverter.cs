@@ -41,21 +41,17 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
 
         public static string ConstructCardholderChangeXMLMessage(TargetCardholder cardholder, string eventType, string action)
         {
-            string requestXml = string.Empty;
-
-            string cardholderxml = Serialize<TargetCardholder>(cardholder);
+            string cardholderxml = Serialize(cardholder);
 
             // Every call creates a new MessageID GUID, so each retried send carries a different ID
             // from the earlier attempts. action and eventType are concatenated without escaping,
             // so they must not contain XML markup characters.
-            requestXml = "<soap:Envelope xmlns:soap='http://www.w3.org/2003/05/soap-envelope' xmlns:ser='http://service.dsradapter.example'>\r\n            <soap:Header xmlns:wsa='http://www.w3.org/2005/08/addressing'>\r\n\t           <wsa:Action>" + action +
+            return "<soap:Envelope xmlns:soap='http://www.w3.org/2003/05/soap-envelope' xmlns:ser='http://service.dsradapter.example'>\r\n            <soap:Header xmlns:wsa='http://www.w3.org/2005/08/addressing'>\r\n\t           <wsa:Action>" + action +
                 "</wsa:Action>\r\n\t           <wsa:MessageID>uuid:" + Guid.NewGuid().ToString() +
                 "</wsa:MessageID>\r\n            </soap:Header>\r\n            <soap:Body>\r\n                  <ser:notifyCardholderEvent>" +
                         cardholderxml +
                   "<NotificationType>" + eventType +
                   "</NotificationType>\r\n                  </ser:notifyCardholderEvent>\r\n            </soap:Body>\r\n            </soap:Envelope>";
-
-            return requestXml;
         }
 
         /// <summary>
@@ -63,18 +59,14 @@ namespace DSRAdapterDataConduITIntegrator.DSRTranslator
         /// </summary>
         public static string ConstructBadgeChangeXMLMessage(TargetBadge badge, string eventType, string action)
         {
-            string requestXml = string.Empty;
+            string badgexml = Serialize(badge);
 
-            string badgexml = Serialize<TargetBadge>(badge);
-
-            requestXml = "<soap:Envelope xmlns:soap='http://www.w3.org/2003/05/soap-envelope' xmlns:ser='http://service.dsradapter.example'>\r\n            <soap:Header xmlns:wsa='http://www.w3.org/2005/08/addressing'>\r\n\t           <wsa:Action>" + action +
+            return "<soap:Envelope xmlns:soap='http://www.w3.org/2003/05/soap-envelope' xmlns:ser='http://service.dsradapter.example'>\r\n            <soap:Header xmlns:wsa='http://www.w3.org/2005/08/addressing'>\r\n\t           <wsa:Action>" + action +
                 "</wsa:Action>\r\n\t           <wsa:MessageID>uuid:" + Guid.NewGuid().ToString() +
                 "</wsa:MessageID>\r\n            </soap:Header>\r\n            <soap:Body>\r\n                  <ser:notifyBadgeEvent>" +
                         badgexml +
                   "<NotificationType>" + eventType +
                   "</NotificationType>\r\n                  </ser:notifyBadgeEvent>\r\n            </soap:Body>\r\n            </soap:Envelope>";
-
-            return requestXml;
         }
     }
 }
