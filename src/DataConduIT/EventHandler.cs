@@ -82,7 +82,7 @@ namespace DSRAdapterDataConduITIntegrator.DataConduIT
                         try
                         {
 
-                            string serviceUri = Convert.ToString(ConfigurationManager.AppSettings["DSRAdapterServiceUri"]);
+                            string serviceUri = ConfigurationManager.AppSettings["DSRAdapterServiceUri"];
 
                             string requestXml = XmlMessageConverter.ConstructCardholderChangeXMLMessage(targetCardholder,eventType, notifyCardHolderChangeAction);
                             System.Net.HttpStatusCode statusCode;
@@ -116,7 +116,7 @@ namespace DSRAdapterDataConduITIntegrator.DataConduIT
                 {
                     // Without retry, the status code is ignored and any exception is logged once
                     // by the outer catch.
-                    string serviceUri = Convert.ToString(ConfigurationManager.AppSettings["DSRAdapterServiceUri"]);
+                    string serviceUri = ConfigurationManager.AppSettings["DSRAdapterServiceUri"];
 
                     string requestXml = XmlMessageConverter.ConstructCardholderChangeXMLMessage(targetCardholder, eventType, notifyCardHolderChangeAction);
                     System.Net.HttpStatusCode statusCode;
@@ -183,7 +183,7 @@ namespace DSRAdapterDataConduITIntegrator.DataConduIT
                         try
                         {
 
-                            string serviceUri = Convert.ToString(ConfigurationManager.AppSettings["DSRAdapterServiceUri"]);
+                            string serviceUri = ConfigurationManager.AppSettings["DSRAdapterServiceUri"];
 
                             string requestXml = XmlMessageConverter.ConstructBadgeChangeXMLMessage(targetBadge, eventType, notifyBadgeChangeAction);
                             System.Net.HttpStatusCode statusCode;
@@ -209,7 +209,7 @@ namespace DSRAdapterDataConduITIntegrator.DataConduIT
                 }
                 else
                 {
-                    string serviceUri = Convert.ToString(ConfigurationManager.AppSettings["DSRAdapterServiceUri"]);
+                    string serviceUri = ConfigurationManager.AppSettings["DSRAdapterServiceUri"];
 
                     string requestXml = XmlMessageConverter.ConstructBadgeChangeXMLMessage(targetBadge, eventType, notifyBadgeChangeAction);
                     System.Net.HttpStatusCode statusCode;
